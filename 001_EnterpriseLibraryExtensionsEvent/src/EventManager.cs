@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace EnterpriseLibraryExtensions.Events
 {
@@ -85,7 +85,7 @@ namespace EnterpriseLibraryExtensions.Events
 
 			IEnumerable<IHandlesEvent<TEventType>> eventHandlers = ResolveEventHandlers<TEventType>();
 			EventsTracer.TraceInformation("Event handlers resolved. Count: {0}", eventHandlers.Count());
-			EventAggregation.EventAggregationScope.Enlist(sender, args, eventHandlers);
+			Aggregation.EventAggregationScope.Enlist(sender, args, eventHandlers);
 			EventsTracer.TraceInformation("Sender and arguments enlisted to event handlers.");
 		}
 

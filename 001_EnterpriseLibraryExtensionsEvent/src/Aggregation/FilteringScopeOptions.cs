@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace EnterpriseLibraryExtensions.Events.Aggregation
 {
