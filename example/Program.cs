@@ -1,6 +1,8 @@
 using System;
+using System.Runtime.Remoting;
 using EnterpriseLibraryExtensions.Events;
 using EnterpriseLibraryExtensions.Events.Aggregation;
+using EnterpriseLibraryExtensions.PolicyInjection.UnityBridge;
 using Unity;
 
 namespace EnterpriseLibraryExtensions.Example
@@ -15,6 +17,19 @@ namespace EnterpriseLibraryExtensions.Example
 		protected override void Handle(object sender, EventArgs<OrderPlaced> args)
 		{
 			Console.WriteLine("OrderMailer: order {0} placed by {1}", args.Value.Id, sender);
+		}
+	}
+
+	public interface IPriceList
+	{
+		decimal PriceOf(string item);
+	}
+
+	public class PriceList : IPriceList
+	{
+		public decimal PriceOf(string item)
+		{
+			return item.Length * 1.5m;
 		}
 	}
 
@@ -40,6 +55,12 @@ namespace EnterpriseLibraryExtensions.Example
 				Console.WriteLine("Scope completed, not yet disposed.");
 				scope.Complete();
 			}
+
+			IUnityContainer policyContainer = UnityPolicyExtension.CreateUnityContainer();
+			policyContainer.RegisterType<IPriceList, PriceList>();
+			var priceList = policyContainer.Resolve<IPriceList>();
+			Console.WriteLine("IPriceList resolved as a transparent proxy: {0}", RemotingServices.IsTransparentProxy(priceList));
+			Console.WriteLine("Price of 'book' through the proxy: {0}", priceList.PriceOf("book"));
 		}
 	}
 }

@@ -1,6 +1,7 @@
 using System.ComponentModel;
-using Microsoft.Practices.Unity.ObjectBuilder;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Events;
+using Unity.Extension;
 using Microsoft.Practices.Unity.InterceptionExtension;
 using EnterpriseLibraryExtensions.PolicyInjection.UnityBridge.InterceptionStrategies;
 
