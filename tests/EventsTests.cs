@@ -215,20 +215,24 @@ namespace EnterpriseLibraryExtensions.Tests
 		public void FilteringDropsEventsThatTheComparerMatches()
 		{
 			_registration.Register<OrderPlaced, OrderHandler>();
+			_registration.Register<Shipped, ShippedHandler>();
 			var options = new FilteringScopeOptions();
 			options.RegisterComparer(new SameOrderId());
+			var shipped = new Shipped();
 			var first = new OrderPlaced("6");
 			var duplicate = new OrderPlaced("6");
 			var other = new OrderPlaced("7");
 
 			using (var scope = new EventAggregationScope { Options = options })
 			{
+				_producer.Raise("shop", shipped);
 				_producer.Raise("shop", first);
 				_producer.Raise("shop", duplicate);
 				_producer.Raise("shop", other);
 				scope.Complete();
 			}
 
+			Assert.Single(shipped.Log);
 			Assert.Single(first.Log);
 			Assert.Empty(duplicate.Log);
 			Assert.Single(other.Log);
