@@ -214,6 +214,8 @@ namespace EnterpriseLibraryExtensions.Tests
 		public void FilteringDropsEventsThatTheComparerMatches()
 		{
 			_registration.Register<OrderPlaced, OrderHandler>();
+			_registration.Register<OrderPlaced>((sender, e) => e.Value.Log.Enqueue("inline one"));
+			_registration.Register<OrderPlaced>((sender, e) => e.Value.Log.Enqueue("inline two"));
 			_registration.Register<Shipped, ShippedHandler>();
 			var options = new FilteringScopeOptions();
 			options.RegisterComparer(new SameOrderId());
@@ -232,9 +234,9 @@ namespace EnterpriseLibraryExtensions.Tests
 			}
 
 			Assert.Single(shipped.Log);
-			Assert.Single(first.Log);
+			Assert.Equal(3, first.Log.Count);
 			Assert.Empty(duplicate.Log);
-			Assert.Single(other.Log);
+			Assert.Equal(3, other.Log.Count);
 			Assert.Throws<InvalidOperationException>(() => options.RegisterComparer(new SameOrderId()));
 		}
 

@@ -71,7 +71,7 @@ namespace EnterpriseLibraryExtensions.Events.Aggregation
 				if (comparer != null && distinctEventHandlers.Count > 0)
 				{
 					IEnlistedEventHandler handler = enlistedEventHandler;
-					isDifferent = distinctEventHandlers.Count(feh => feh.EventHandler.EventType == handler.EventHandler.EventType && comparer.Compare(handler.Args, feh.Args) == 0) == 0;
+					isDifferent = distinctEventHandlers.Count(feh => feh.EventHandler.EventType == handler.EventHandler.EventType && IsSameHandler(feh.EventHandler, handler.EventHandler) && comparer.Compare(handler.Args, feh.Args) == 0) == 0;
 				}
 
 				if (isDifferent)
@@ -126,6 +126,16 @@ namespace EnterpriseLibraryExtensions.Events.Aggregation
 		private bool ComparerIsRegistered(Type eventType)
 		{
 			return _registeredComparers.Keys.Any(k => k == eventType);
+		}
+
+		/// <summary>
+		/// Tells whether two enlisted event handlers stand for the same handler: handler classes are resolved anew for every event,
+		/// whereas each inline handler is one registered <see cref="InlineEvent{TEventType}"/> instance.
+		/// </summary>
+		private static bool IsSameHandler(IHandlesEvent left, IHandlesEvent right)
+		{
+			Type handlerType = left.GetType();
+			return left == right || (handlerType == right.GetType() && !(handlerType.IsGenericType && handlerType.GetGenericTypeDefinition() == typeof(InlineEvent<>)));
 		}
 	}
 }
