@@ -71,7 +71,7 @@ namespace EnterpriseLibraryExtensions.Events.Aggregation
 				if (comparer != null && distinctEventHandlers.Count > 0)
 				{
 					IEnlistedEventHandler handler = enlistedEventHandler;
-					isDifferent = distinctEventHandlers.Count(feh => feh.EventHandler.EventType == handler.EventHandler.EventType && IsSameHandler(feh.EventHandler, handler.EventHandler) && comparer.Compare(handler.Args, feh.Args) == 0) == 0;
+					isDifferent = distinctEventHandlers.Count(feh => IsSameHandler(feh.EventHandler, handler.EventHandler) && comparer.Compare(handler.Args, feh.Args) == 0) == 0;
 				}
 
 				if (isDifferent)
