@@ -1,4 +1,3 @@
-using System.ComponentModel;
 using Unity;
 using Unity.Events;
 using Unity.Extension;
