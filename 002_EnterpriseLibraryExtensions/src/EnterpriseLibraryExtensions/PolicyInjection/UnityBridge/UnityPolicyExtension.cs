@@ -15,7 +15,8 @@ namespace EnterpriseLibraryExtensions.PolicyInjection.UnityBridge
         {
             IUnityContainer container = new UnityContainer(); 
             container.AddNewExtension<Interception>();
-            container.AddNewExtension<UnityPolicyExtension>(); return container;
+            container.AddNewExtension<UnityPolicyExtension>();
+            return container;
         }
 
         protected override void Initialize()
